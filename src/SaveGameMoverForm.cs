@@ -189,7 +189,6 @@ public partial class SaveGameMoverForm : Form
         using var folderDialog = new FolderBrowserDialog
         {
             Description = "Select the STVoyager SaveGames folder",
-            UseDescriptionForTitle = true,
             SelectedPath = sourceFolderTextBox.Text.Trim()
         };
 
@@ -204,7 +203,6 @@ public partial class SaveGameMoverForm : Form
         using var folderDialog = new FolderBrowserDialog
         {
             Description = "Select the backup destination folder",
-            UseDescriptionForTitle = true,
             SelectedPath = destinationFolderTextBox.Text.Trim()
         };
 
@@ -385,7 +383,7 @@ public partial class SaveGameMoverForm : Form
             {
                 // FileShare.ReadWrite lets the source open while the game still holds it open for
                 // writing.
-                await using var sourceStream = new FileStream(
+                using var sourceStream = new FileStream(
                     sourceFilePath,
                     FileMode.Open,
                     FileAccess.Read,
@@ -393,13 +391,13 @@ public partial class SaveGameMoverForm : Form
 
                 // CreateNew never overwrites an earlier backup. An existing name fails with
                 // IOException and is retried like a lock.
-                await using var destinationStream = new FileStream(
+                using var destinationStream = new FileStream(
                     destinationFilePath,
                     FileMode.CreateNew,
                     FileAccess.Write,
                     FileShare.None);
 
-                await sourceStream.CopyToAsync(destinationStream, cancellationToken);
+                await sourceStream.CopyToAsync(destinationStream, 81920, cancellationToken);
                 return;
             }
             catch (IOException)
