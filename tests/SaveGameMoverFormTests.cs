@@ -54,19 +54,11 @@ public sealed class SaveGameMoverFormTests : IDisposable
     [Fact]
     public void StartWatchingBacksUpARewrittenSaveOnceAndOnlyRecordsANewOne()
     {
-        var save = Path.Combine(source, "slot_1.sav");
-        File.WriteAllText(save, "before");
-        File.SetLastWriteTimeUtc(save, DateTime.UtcNow.AddHours(-1));
+        var save = SaveWrittenAnHourAgo();
 
         Control<Button>("startWatchingButton").PerformClick();
 
-        Assert.Equal("Status: Watching", Control<Label>("statusLabel").Text);
-        Assert.False(Control<Button>("startWatchingButton").Enabled);
-        Assert.True(Control<Button>("stopWatchingButton").Enabled);
-        Assert.True(Control<TextBox>("sourceFolderTextBox").ReadOnly);
-        Assert.True(Control<TextBox>("destinationFolderTextBox").ReadOnly);
-        Assert.False(Control<Button>("browseSourceButton").Enabled);
-        Assert.False(Control<Button>("browseDestinationButton").Enabled);
+        AssertControlsShowWatching(true);
 
         File.WriteAllText(save, "after");
         File.WriteAllText(Path.Combine(source, "slot_2.sav"), "new slot");
@@ -79,18 +71,12 @@ public sealed class SaveGameMoverFormTests : IDisposable
     [Fact]
     public void StopWatchingAndClosingTheWindowEndTheScans()
     {
-        var save = Path.Combine(source, "slot_1.sav");
-        File.WriteAllText(save, "before");
-        File.SetLastWriteTimeUtc(save, DateTime.UtcNow.AddHours(-1));
+        var save = SaveWrittenAnHourAgo();
 
         Control<Button>("startWatchingButton").PerformClick();
         Control<Button>("stopWatchingButton").PerformClick();
 
-        Assert.Equal("Status: Stopped", Control<Label>("statusLabel").Text);
-        Assert.True(Control<Button>("startWatchingButton").Enabled);
-        Assert.False(Control<Button>("stopWatchingButton").Enabled);
-        Assert.False(Control<TextBox>("sourceFolderTextBox").ReadOnly);
-        Assert.True(Control<Button>("browseSourceButton").Enabled);
+        AssertControlsShowWatching(false);
 
         Control<Button>("startWatchingButton").PerformClick();
         form.Close();
@@ -189,6 +175,25 @@ public sealed class SaveGameMoverFormTests : IDisposable
         Assert.Contains(Log, line => line.Contains("Copy failed: slot_1.sav ("));
         Assert.Equal("free", File.ReadAllText(Directory.GetFiles(destination, "slot_2.sav.*").Single()));
         Assert.All(Directory.GetFiles(destination, "slot_1.sav.*"), backup => Assert.Equal("older", File.ReadAllText(backup)));
+    }
+
+    private string SaveWrittenAnHourAgo()
+    {
+        var save = Path.Combine(source, "slot_1.sav");
+        File.WriteAllText(save, "before");
+        File.SetLastWriteTimeUtc(save, DateTime.UtcNow.AddHours(-1));
+        return save;
+    }
+
+    private void AssertControlsShowWatching(bool watching)
+    {
+        Assert.Equal(watching ? "Status: Watching" : "Status: Stopped", Control<Label>("statusLabel").Text);
+        Assert.Equal(!watching, Control<Button>("startWatchingButton").Enabled);
+        Assert.Equal(watching, Control<Button>("stopWatchingButton").Enabled);
+        Assert.Equal(watching, Control<TextBox>("sourceFolderTextBox").ReadOnly);
+        Assert.Equal(watching, Control<TextBox>("destinationFolderTextBox").ReadOnly);
+        Assert.Equal(!watching, Control<Button>("browseSourceButton").Enabled);
+        Assert.Equal(!watching, Control<Button>("browseDestinationButton").Enabled);
     }
 
     private List<string> Log => Control<ListBox>("logListBox").Items.Cast<string>().ToList();
