@@ -6,9 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Drives the real main form as a user does, on temporary save and backup folders that are removed
-/// afterwards. The form polls every 5 seconds and waits 0.9 seconds before each copy, so the
-/// watching tests take a scan or two.
+/// Drives the real main form as a user does, on temporary folders that are removed afterwards.
 /// </summary>
 public sealed class SaveGameMoverFormTests : IDisposable
 {
@@ -90,7 +88,7 @@ public sealed class SaveGameMoverFormTests : IDisposable
     public void BrowseOpensAtTheTextBoxPathAndPutsTheChosenFolderInIt()
     {
         var chosen = Directory.CreateDirectory(Path.Combine(root, "Chosen")).FullName;
-        Control<TextBox>("destinationFolderTextBox").Text = Directory.CreateDirectory(destination).FullName;
+        Directory.CreateDirectory(destination);
 
         foreach (var (button, textBox) in new[] { ("browseSourceButton", "sourceFolderTextBox"), ("browseDestinationButton", "destinationFolderTextBox") })
         {
@@ -213,8 +211,8 @@ public sealed class SaveGameMoverFormTests : IDisposable
     }
 
     /// <summary>
-    /// Runs open, which shows a modal dialog, hands that dialog to handle (by default it is closed)
-    /// from a timer, and returns the dialog's caption.
+    /// Runs open, which shows a modal dialog, hands the dialog to handle (or closes it) from a timer,
+    /// and returns its caption.
     /// </summary>
     private string? WithDialog(Action open, Action<Form>? handle = null)
     {
