@@ -21,7 +21,8 @@ public partial class SaveGameMoverForm : Form
     /// <summary>
     /// Maps full path to the last-seen UTC write time of each top-level .sav file. It is
     /// case-insensitive like Windows paths, so one file listed with different casing is a single
-    /// entry.
+    /// entry. Every access locks it: a stopped loop that is still mid-scan may write it while Start
+    /// rebuilds it on the UI thread.
     /// </summary>
     private readonly Dictionary<string, DateTime> knownFileLastWriteTimesUtc = new(StringComparer.OrdinalIgnoreCase);
 
@@ -270,7 +271,7 @@ public partial class SaveGameMoverForm : Form
     /// </summary>
     private void BuildBaselineFileState()
     {
-        knownFileLastWriteTimesUtc.Clear();
+        lock (knownFileLastWriteTimesUtc) knownFileLastWriteTimesUtc.Clear();
 
         string[] saveFilePaths;
         try
@@ -287,7 +288,7 @@ public partial class SaveGameMoverForm : Form
             try
             {
                 var lastWriteTimeUtc = File.GetLastWriteTimeUtc(filePath);
-                knownFileLastWriteTimesUtc[filePath] = lastWriteTimeUtc;
+                lock (knownFileLastWriteTimesUtc) knownFileLastWriteTimesUtc[filePath] = lastWriteTimeUtc;
             }
             catch
             {
@@ -317,10 +318,14 @@ public partial class SaveGameMoverForm : Form
 
             // A file not seen before, such as a new save slot, is only recorded; its backups start
             // with its next change.
-            if (!knownFileLastWriteTimesUtc.TryGetValue(saveFilePath, out var knownLastWriteUtc))
+            DateTime knownLastWriteUtc;
+            lock (knownFileLastWriteTimesUtc)
             {
-                knownFileLastWriteTimesUtc[saveFilePath] = currentLastWriteUtc;
-                continue;
+                if (!knownFileLastWriteTimesUtc.TryGetValue(saveFilePath, out knownLastWriteUtc))
+                {
+                    knownFileLastWriteTimesUtc[saveFilePath] = currentLastWriteUtc;
+                    continue;
+                }
             }
 
             // Any difference counts, including a write time that moves backwards.
@@ -328,7 +333,7 @@ public partial class SaveGameMoverForm : Form
             {
                 // The new time is recorded before copying, so a failed copy is not retried on
                 // later scans. The next backup comes with the next write.
-                knownFileLastWriteTimesUtc[saveFilePath] = currentLastWriteUtc;
+                lock (knownFileLastWriteTimesUtc) knownFileLastWriteTimesUtc[saveFilePath] = currentLastWriteUtc;
                 await CopySaveFileAsHistoricalVersionAsync(saveFilePath, destinationBackupFolderPath, cancellationToken);
             }
         }
@@ -443,13 +448,19 @@ public partial class SaveGameMoverForm : Form
     }
 
     /// <summary>
-    /// Posts the message to the UI thread without waiting for it. Once the form is disposed,
-    /// messages are dropped.
+    /// Posts the message to the UI thread without waiting for it. Once the form's window is gone,
+    /// even while it is still being disposed, messages are dropped.
     /// </summary>
     private void SafeUiLog(string message)
     {
         if (IsDisposed) return;
-        BeginInvoke(new Action(() => LogMessage(message)));
+        try
+        {
+            BeginInvoke(new Action(() => LogMessage(message)));
+        }
+        catch (InvalidOperationException)
+        {
+        }
     }
 
     /// <summary>
