@@ -18,7 +18,7 @@ public class AboutForm : Form
         Height = 300;
         FormBorderStyle = FormBorderStyle.FixedDialog;
         MaximizeBox = false;
-        MinimiseBox = false;
+        MinimizeBox = false;
         StartPosition = FormStartPosition.CenterParent;
 
         var version = Assembly.GetExecutingAssembly().GetName().Version?.ToString() ?? "1.0.0.0";
@@ -98,14 +98,5 @@ public class AboutForm : Form
         Controls.Add(infoLabel);
         Controls.Add(websiteLink);
         Controls.Add(okButton);
-    }
-
-    /// <summary>
-    /// Write-only alias that forwards to MinimizeBox, so the assignment in the constructor hides
-    /// the minimize button.
-    /// </summary>
-    private bool MinimiseBox
-    {
-        set => MinimizeBox = value;
     }
 }
